@@ -1,0 +1,15 @@
+using System.ServiceModel;
+namespace KactusDiscovery
+{
+	public class ServiceWrapper<T>
+	{
+		public T Channel { get; private set; }
+
+		public ServiceWrapper(string valueA, string valueB)
+		{
+			NetTcpBinding loBinding = new NetTcpBinding(SecurityMode.None);
+			EndpointAddress loDireccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+			Channel = new ChannelFactory<T>(loBinding, loDireccion).CreateChannel();
+		}
+	}
+}
