@@ -74,9 +74,14 @@ namespace KNmRrtraWCF
 			return lLstFilas.ToArray();
 		}
 
+		private static object[] Columna(string pStSql, params object[] pArrParams)
+		{
+			return Consultar(pStSql, pArrParams).Select(loFila => ((object[])loFila)[0]).ToArray();
+		}
+
 		private static string ConsultaPorClave(string pStTabla)
 		{
-			return "select * from \"" + pStTabla + "\" where \"" + ((object[])Consultar("select name from pragma_table_info(?)", pStTabla)[0])[0] + "\"";
+			return "select * from \"" + pStTabla + "\" where \"" + Columna("select name from pragma_table_info(?)", pStTabla)[0] + "\"";
 		}
 
 		private void ValidarSesion()
@@ -137,13 +142,13 @@ namespace KNmRrtraWCF
 		public object AS_GetProviderNames()
 		{
 			ValidarSesion();
-			return string.Join(",", Consultar("select name from sqlite_master where type = 'table' order by name").Select(loFila => ((object[])loFila)[0]));
+			return string.Join(",", Columna("select name from sqlite_master where type = 'table' order by name"));
 		}
 
 		public object AS_GetParams(string ProviderName, ref object OwnerData)
 		{
 			ValidarSesion();
-			return Consultar("select name from pragma_table_info(?)", ProviderName).Select(loFila => ((object[])loFila)[0]).ToArray();
+			return Columna("select name from pragma_table_info(?)", ProviderName);
 		}
 
 		public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
@@ -206,14 +211,14 @@ namespace KNmRrtraWCF
 		public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
 		{
 			ValidarSesion();
-			pDataOUT = pArrPrograma.Select(loCodigo => ((object[])Consultar("select path from programas where codigo = ?", loCodigo).FirstOrDefault() ?? new object[] { "" })[0]).ToArray();
+			pDataOUT = pArrPrograma.Select(loCodigo => Columna("select path from programas where codigo = ?", loCodigo).FirstOrDefault() ?? "").ToArray();
 		}
 
 		public int GenerarRMT(object[] pDataIN)
 		{
 			ValidarSesion();
 			Consultar("insert into rmt values (?, ?, ?)", g_usuarioSesion, g_empresa, string.Join(";", pDataIN));
-			return Convert.ToInt32(((object[])Consultar("select count(*) from rmt")[0])[0]);
+			return Convert.ToInt32(Columna("select count(*) from rmt")[0]);
 		}
 	}
 
