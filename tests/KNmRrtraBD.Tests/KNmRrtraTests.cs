@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 
 using KNmRrtraBD;
 using Xunit;
@@ -154,11 +156,27 @@ namespace KNmRrtraBD.Tests
 		{
 			KNmRrtra loServidor = g_servidor.Sesion();
 			g_servidor.Detener();
-			g_servidor.Iniciar();
 			object loDataOUT;
+			string lStError;
+			Assert.Equal(1, g_servidor.Conectar().ProgramLogin(new object[] { "ana", "secreta" }, out loDataOUT, out lStError));
+			Assert.Throws<COMException>(() => Sql(loServidor, "select 1"));
+			g_servidor.Iniciar();
 			COMException loError = Assert.Throws<COMException>(() => loServidor.Generic(new object[] { "x" }, out loDataOUT));
 			Assert.Contains("El tiempo de inactividad ha sido superado", loError.Message);
 			Assert.Equal(new object[] { new object[] { 1L } }, Sql(loServidor, "select 1"));
+
+			Sql(loServidor, "create table t_lenta(codigo)");
+			Sql(loServidor, "create view v_lenta as with recursive c(x) as (select 1 union all select x + 1 from c where x < 6000000) select count(*) from c");
+			Sql(loServidor, "create trigger tr_lenta after insert on t_lenta begin select * from v_lenta; end");
+			KNmRrtra loSql = g_servidor.Sesion();
+			KNmRrtra loUpdates = g_servidor.Sesion();
+			foreach (KNmRrtra loSesion in new[] { loSql, loUpdates })
+				((IContextChannel)typeof(KNmRrtra).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loSesion)).OperationTimeout = TimeSpan.FromSeconds(1);
+			loError = Assert.Throws<COMException>(() => loSql.EjecutarSQL(new object[] { "insert into t_lenta values (1)" }, out loDataOUT, out lStError));
+			Assert.Contains("El tiempo de inactividad ha sido superado", loError.Message);
+			int liErrores;
+			Assert.Throws<COMException>(() => loUpdates.AS_ApplyUpdates("t_lenta", new object[] { new object[] { 2 } }, -1, out liErrores, ref g_owner));
+			Assert.Equal(new object[] { new object[] { 2L } }, Sql(loServidor, "select count(*) from t_lenta, v_lenta"));
 		}
 
 		[Fact]

@@ -69,14 +69,9 @@ namespace KNmRrtraBD
 				else
 					return loObjectCom;
 			}
-			catch (TimeoutException)
+			catch (TimeoutException rte)
 			{
-				InicializaServer();
-				object loObjectCom = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (loObjectCom == null)
-					return DBNull.Value;
-				else
-					return loObjectCom;
+				throw new COMException(rte.GetType().FullName + Message);
 			}
 			catch (Exception e)
 			{
@@ -285,13 +280,13 @@ namespace KNmRrtraBD
 			{
 				p_data_out = 0;
 				p_txtError = e.Message;
-				return 0;
+				return 1;
 			}
 			catch (TimeoutException rte)
 			{
 				p_data_out = 0;
 				p_txtError = rte.Message;
-				return 0;
+				return 1;
 			}
 			catch (Exception e)
 			{
@@ -485,14 +480,9 @@ namespace KNmRrtraBD
 				pDataOUT = pDataOUTCom;
 				return liResult;
 			}
-			catch (TimeoutException)
+			catch (TimeoutException rte)
 			{
-				InicializaServer();
-				object[] lArrIN = (object[])pDataIN;
-				object[] pDataOUTCom;
-				int liResult = com.EjecutarSQL(lArrIN, out pDataOUTCom, out pStError);
-				pDataOUT = pDataOUTCom;
-				return liResult;
+				throw new COMException(rte.GetType().FullName + "  " + Message);
 			}
 			catch (Exception e)
 			{
