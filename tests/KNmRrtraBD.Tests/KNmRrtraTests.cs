@@ -176,6 +176,7 @@ namespace KNmRrtraBD.Tests
 			Assert.Contains("El tiempo de inactividad ha sido superado", loError.Message);
 			int liErrores;
 			Assert.Throws<COMException>(() => loUpdates.AS_ApplyUpdates("t_lenta", new object[] { new object[] { 2 } }, -1, out liErrores, ref g_owner));
+			// v_lenta retrasa esta respuesta hasta después de las que el servidor aún envía a las sesiones vencidas
 			Assert.Equal(new object[] { new object[] { 2L } }, Sql(loServidor, "select count(*) from t_lenta, v_lenta"));
 		}
 
