@@ -7,7 +7,7 @@ namespace KNmRrtraBD
     [ComVisible(true)]
     public interface IKNmRrtra
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

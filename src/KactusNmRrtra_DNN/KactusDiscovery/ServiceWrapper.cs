@@ -5,10 +5,10 @@ namespace KactusDiscovery
 	{
 		public T Channel { get; private set; }
 
-		public ServiceWrapper(string valueA, string valueB)
+		public ServiceWrapper(string pStServidor, string pStPuerto)
 		{
 			NetTcpBinding loBinding = new NetTcpBinding(SecurityMode.None);
-			EndpointAddress loDireccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+			EndpointAddress loDireccion = new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + typeof(T).Name.Substring(1));
 			Channel = new ChannelFactory<T>(loBinding, loDireccion).CreateChannel();
 		}
 	}
