@@ -268,9 +268,9 @@ namespace KNmRrtraBD
 				object[] lArrIN = (object[])p_data_in;
 				object[] pDataOUT;
 
-				int a = com.ProgramLogin(lArrIN, out pDataOUT, out p_txtError);
+				int liResult = com.ProgramLogin(lArrIN, out pDataOUT, out p_txtError);
 				p_data_out = pDataOUT;
-				return a;
+				return liResult;
 			}
 			catch (FaultException rfe)
 			{
@@ -411,8 +411,7 @@ namespace KNmRrtraBD
 			try
 			{
 				object[] lArrIN = (object[])pDataIN;
-				int liResult = com.GenerarRMT(lArrIN);
-				return liResult;
+				return com.GenerarRMT(lArrIN);
 			}
 			catch (FaultException rfe)
 			{
