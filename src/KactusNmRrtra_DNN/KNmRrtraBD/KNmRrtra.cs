@@ -88,7 +88,7 @@ namespace KNmRrtraBD
 				Params = "";
 
 			object[] lArr;
-			if (Params is object[] && !(Params is DBNull))
+			if (Params is object[])
 				lArr = (object[])Params;
 			else
 			{
